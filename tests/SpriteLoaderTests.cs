@@ -36,8 +36,8 @@ namespace BSXAnimBrowser.Tests
         public void OpenRefusesBadFilesAndDropsTheLastLoad()
         {
             string good = BsxFile.Write(1, Margin, 1, "walk", 1, 0);
-            string badSignature = BsxFile.Write(1, Margin, 1, "walk", 1, 0);
-            byte[] bytes = File.ReadAllBytes(badSignature);
+            string badSignature = good + ".bad";
+            byte[] bytes = File.ReadAllBytes(good);
             bytes[3] = (byte)'2';
             File.WriteAllBytes(badSignature, bytes);
 
