@@ -130,10 +130,16 @@ namespace BSXAnimBrowser
         {
             bool b = sprites.Open(path);
 
+            // The old selection may not exist in the new file, so nothing is selected after a load.
+            m_selectedAnimIdx = -1;
+            m_selectedFrameIdx = -1;
+
             // Recomputed even if Open failed. ComputeSizes then returns early unless the loader
             // reports loaded.
             ComputeSizes();
             Invalidate();
+
+            OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
 
             return b;
         }
@@ -286,7 +292,8 @@ namespace BSXAnimBrowser
             {
                 Rectangle rc = new Rectangle(0, 0, Width, Height);
                 e.Graphics.FillRectangle(Brushes.DarkGray, rc);
-                e.Graphics.DrawString("Sprites not loaded!", new Font("Arial", 8, FontStyle.Regular), Brushes.Red, 0, 0);
+                using (Font fnt = new Font("Arial", 8, FontStyle.Regular))
+                    e.Graphics.DrawString("Sprites not loaded!", fnt, Brushes.Red, 0, 0);
                 return;
             }
 
@@ -348,13 +355,15 @@ namespace BSXAnimBrowser
                         f.PaintCentered(e.Graphics,0,0);
                         e.Graphics.ResetTransform();
 
-                        e.Graphics.DrawString(ii.ToString()+"."+sprites.anims[ii].name, new Font("arial", 6), Brushes.Black, rc.X, (float)rc.Bottom - 10);
+                        using (Font fnt = new Font("arial", 6))
+                            e.Graphics.DrawString(ii.ToString()+"."+sprites.anims[ii].name, fnt, Brushes.Black, rc.X, (float)rc.Bottom - 10);
                     }
 
                     // Reached only when frames cannot be selected, since otherwise an anim
                     // selection switches the view to frame mode.
                     if (ii == m_selectedAnimIdx)
-                        e.Graphics.DrawRectangle(new Pen(Brushes.Red, 3), new Rectangle(px + 1, py + 1, m_animBoxSize - 3, m_animBoxSize - 3));
+                        using (Pen pen = new Pen(Brushes.Red, 3))
+                            e.Graphics.DrawRectangle(pen, new Rectangle(px + 1, py + 1, m_animBoxSize - 3, m_animBoxSize - 3));
 
 
                     px += m_animBoxSize;
@@ -376,8 +385,11 @@ namespace BSXAnimBrowser
                     e.Graphics.FillRectangle(b2, xx,yy,Width,m_animBoxSize-1); //a square thingy
 
                     sprites.anims[m_selectedAnimIdx].aframes[0].frame.PaintCentered(e.Graphics, xx + m_animBoxSize / 2,yy + m_animBoxSize / 2);
-                    e.Graphics.DrawString(m_selectedAnimIdx.ToString() + "." + sprites.anims[m_selectedAnimIdx].name, new Font("arial", 6), Brushes.Black, m_animBoxSize, yy+1);
-                    e.Graphics.DrawString("Click or RMB-back", new Font("arial", 6), Brushes.DarkRed, xx+m_animBoxSize, yy + 12);
+                    using (Font fnt = new Font("arial", 6))
+                    {
+                        e.Graphics.DrawString(m_selectedAnimIdx.ToString() + "." + sprites.anims[m_selectedAnimIdx].name, fnt, Brushes.Black, m_animBoxSize, yy+1);
+                        e.Graphics.DrawString("Click or RMB-back", fnt, Brushes.DarkRed, xx+m_animBoxSize, yy + 12);
+                    }
                 }
 
                 //3.b.) draw frames
@@ -398,7 +410,8 @@ namespace BSXAnimBrowser
 
                     //border
                     if (ii == m_selectedFrameIdx)
-                        e.Graphics.DrawRectangle(new Pen(Brushes.Red, 3), new Rectangle(px + 1, py + 1, m_animBoxSize - 3, m_animBoxSize - 3));
+                        using (Pen pen = new Pen(Brushes.Red, 3))
+                            e.Graphics.DrawRectangle(pen, new Rectangle(px + 1, py + 1, m_animBoxSize - 3, m_animBoxSize - 3));
 
                     //DRAW FRAME
                     Frame f = sprites.anims[m_selectedAnimIdx].aframes[ii].frame;
@@ -413,9 +426,12 @@ namespace BSXAnimBrowser
                     f.PaintCentered(e.Graphics, 0, 0);
                     e.Graphics.ResetTransform();
 
-                    e.Graphics.DrawString(ii.ToString(), new Font("arial", 6), Brushes.Black, rcd.X, (float)rcd.Bottom - 10);
+                    using (Font fnt = new Font("arial", 6))
+                        e.Graphics.DrawString(ii.ToString(), fnt, Brushes.Black, rcd.X, (float)rcd.Bottom - 10);
                 }
             }
+            b1.Dispose();
+            b2.Dispose();
             //---DONE DRAW---
         }
 
@@ -466,16 +482,19 @@ namespace BSXAnimBrowser
                     //frame boxes are less than the full window width
                     if (bXidx >=m_boxesCntX || bYidx >= m_boxesCntY)
                     {
-                        // A click outside the grid drops the anim selection without repaint or
-                        // event.
+                        // A click outside the grid drops the anim selection.
                         bIdxOffsetGlobal = -1;
                         m_selectedAnimIdx = -1;
+                        Invalidate();
+                        OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
                         return;
                     }
 
                     if(bIdxOffsetGlobal >= sprites.anims.Count) //there isn't as much
                     {
                         m_selectedAnimIdx = -1;
+                        Invalidate();
+                        OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
                         return;
                     }
                               
@@ -520,6 +539,8 @@ namespace BSXAnimBrowser
                     {
                         bIdxOffsetGlobal = -1;
                         m_selectedFrameIdx = -1;
+                        Invalidate();
+                        OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
                         return;
                     }
 

@@ -58,6 +58,11 @@ namespace BSXAnimBrowser.Tests
             int[] firstFrames = { 0, 2, 4, 3 };
             for (int ii = 0; ii < firstFrames.Length; ii++)
                 Assert.Equal(Colours[firstFrames[ii]].ToArgb(), b.CellCentre(ii % 3, ii / 3).ToArgb());
+
+            //a file with fewer anims, loaded while anim 2 is open, starts with nothing selected
+            b.ClickAt(200, 40);
+            Assert.True(b.LoadBSX(BsxFile.Write(1, BsxFile.Frame(8, 8, new Rectangle(0, 0, 8, 8), Color.Red), 1, "one", 1, 0)));
+            Assert.Equal(Tuple.Create(-1, -1), b.last);
         }
 
         [Fact]
