@@ -344,19 +344,19 @@ namespace BSXAnimBrowser
 
                         // Fits the larger side of the frame's box into one cell. A 20px frame in
                         // an 80px box would scale by 4, which the cap below clamps to m_maxScale.
-                        float scale = (float)m_animBoxSize / (float)Math.Max(f.BBox_real.Width, f.BBox_real.Height); //scale it to the size of the box
+                        float scale = (float)m_animBoxSize / Math.Max(f.BBox_real.Width, f.BBox_real.Height); //scale it to the size of the box
                         
                         if (scale > m_maxScale)
                             scale = m_maxScale;
 
                         // reset/pre/post scaling and translating
-                        e.Graphics.TranslateTransform((float)(px + rc.Width / 2), (float)(py + rc.Height / 2));
+                        e.Graphics.TranslateTransform(px + rc.Width / 2, py + rc.Height / 2);
                         e.Graphics.ScaleTransform(scale, scale);
                         f.PaintCentered(e.Graphics,0,0);
                         e.Graphics.ResetTransform();
 
                         using (Font fnt = new Font("arial", 6))
-                            e.Graphics.DrawString(ii.ToString()+"."+sprites.anims[ii].name, fnt, Brushes.Black, rc.X, (float)rc.Bottom - 10);
+                            e.Graphics.DrawString(ii.ToString()+"."+sprites.anims[ii].name, fnt, Brushes.Black, rc.X, rc.Bottom - 10);
                     }
 
                     // Reached only when frames cannot be selected, since otherwise an anim
@@ -415,19 +415,19 @@ namespace BSXAnimBrowser
 
                     //DRAW FRAME
                     Frame f = sprites.anims[m_selectedAnimIdx].aframes[ii].frame;
-                    float scalea = (float)m_animBoxSize / (float)Math.Max(f.BBox_real.Width, f.BBox_real.Height); //scale it to the size of the box
+                    float scalea = (float)m_animBoxSize / Math.Max(f.BBox_real.Width, f.BBox_real.Height); //scale it to the size of the box
 
                     if (scalea > m_maxScale)
                         scalea = m_maxScale;
 
                     // reset/pre/post scaling and translating
-                    e.Graphics.TranslateTransform((float)(px + rcd.Width / 2), (float)(py + rcd.Height / 2));
+                    e.Graphics.TranslateTransform(px + rcd.Width / 2, py + rcd.Height / 2);
                     e.Graphics.ScaleTransform(scalea, scalea);
                     f.PaintCentered(e.Graphics, 0, 0);
                     e.Graphics.ResetTransform();
 
                     using (Font fnt = new Font("arial", 6))
-                        e.Graphics.DrawString(ii.ToString(), fnt, Brushes.Black, rcd.X, (float)rcd.Bottom - 10);
+                        e.Graphics.DrawString(ii.ToString(), fnt, Brushes.Black, rcd.X, rcd.Bottom - 10);
                 }
             }
             b1.Dispose();
