@@ -169,8 +169,7 @@ namespace BSXAnimBrowser
             Invalidate();
 
             //----On anim changed----
-            EventArgsBSX aa = new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx);
-            OnAnimChanged(aa);
+            OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
         }
         public void RemoveSelection()
         {
@@ -190,8 +189,7 @@ namespace BSXAnimBrowser
             Invalidate();
 
             //----On anim changed----
-            EventArgsBSX aa = new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx);
-            OnAnimChanged(aa);
+            OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
         }
 
         //-----------------------
@@ -226,11 +224,9 @@ namespace BSXAnimBrowser
         /// </summary>
         protected virtual void OnAnimChanged(EventArgs e)
         {
-            var tempEv = new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx);
-
             if (MyAnimChangedDelegate != null)
             {
-                MyAnimChangedDelegate(this, tempEv);
+                MyAnimChangedDelegate(this, new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
             }
         }
         //--------------
@@ -378,7 +374,6 @@ namespace BSXAnimBrowser
                 {
                     int xx = AutoScrollPosition.X;
                     int yy = AutoScrollPosition.Y;
-                    Rectangle rc = new Rectangle(xx, yy, Width, m_animBoxSize);
                     
                     // Drawn one pixel short so the header box stays visibly apart from the first
                     // frame row.
@@ -466,8 +461,7 @@ namespace BSXAnimBrowser
 
                 Invalidate();
                     //----On anim changed----
-                    EventArgsBSX aa = new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx);
-                    OnAnimChanged(aa);
+                    OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
             }
             else if (e.Button == MouseButtons.Left) //left click
             {
@@ -509,8 +503,7 @@ namespace BSXAnimBrowser
                     Invalidate();
 
                     //----On anim changed----
-                    EventArgsBSX aa = new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx);
-                    OnAnimChanged(aa);
+                    OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
                 }
                 //---frame sellection----
                 else if (m_selectedAnimIdx >= 0 && m_canSelectFrames==true) //select an anim and there are frames....
@@ -528,8 +521,7 @@ namespace BSXAnimBrowser
 
                         Invalidate();
                         //----On anim changed----
-                        EventArgsBSX aaBack = new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx);
-                        OnAnimChanged(aaBack);
+                        OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
 
                         return;
                     }
@@ -558,8 +550,7 @@ namespace BSXAnimBrowser
                     Invalidate();
 
                     //----On anim changed----
-                    EventArgsBSX aa = new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx);
-                    OnAnimChanged(aa);
+                    OnAnimChanged(new EventArgsBSX(m_selectedAnimIdx, m_selectedFrameIdx));
                 }
             }
         }        
