@@ -410,14 +410,14 @@ namespace BSXAnimBrowser
 
                     //DRAW FRAME
                     Frame f = sprites.anims[m_selectedAnimIdx].aframes[ii].frame;
-                    float scalea = (float)m_animBoxSize / Math.Max(f.BBox_real.Width, f.BBox_real.Height); //scale it to the size of the box
+                    float scale = (float)m_animBoxSize / Math.Max(f.BBox_real.Width, f.BBox_real.Height); //scale it to the size of the box
 
-                    if (scalea > m_maxScale)
-                        scalea = m_maxScale;
+                    if (scale > m_maxScale)
+                        scale = m_maxScale;
 
                     // reset/pre/post scaling and translating
                     e.Graphics.TranslateTransform(px + rcd.Width / 2, py + rcd.Height / 2);
-                    e.Graphics.ScaleTransform(scalea, scalea);
+                    e.Graphics.ScaleTransform(scale, scale);
                     f.PaintCentered(e.Graphics, 0, 0);
                     e.Graphics.ResetTransform();
 
