@@ -27,7 +27,7 @@ namespace BSXAnimBrowser
         private int m_animBoxSize = 80; //the box that encapsulates an anim thumbnail
         private bool m_canSelectFrames = true; //is that allowed to select ingame frames
         private float m_maxScale = 2f; //the max additional scaleing of the frame
-        private Size szBuffSize;
+        private Size m_gridSize;
         private Timer m_localTimer;
         private int m_localTimerCounter = 0;
         private int m_hoveredAnim = -1;
@@ -57,7 +57,7 @@ namespace BSXAnimBrowser
             AutoScrollMinSize = new Size(0, Height);
             SetStyle(ControlStyles.OptimizedDoubleBuffer, true); // reduces flickering
             Dock = System.Windows.Forms.DockStyle.Fill;
-            szBuffSize = new Size(Width,Height);
+            m_gridSize = new Size(Width,Height);
             m_selectedAnimIdx = -1; //none selected
             m_selectedFrameIdx = -1; //none selected
             m_canSelectFrames = true;
@@ -106,10 +106,10 @@ namespace BSXAnimBrowser
                 if (sprites.anims[m_selectedAnimIdx].aframes.Count % m_boxesCntX > 0) //is there any leftover?
                     m_boxesCntY++; //add another line for the leftover boxes
 
-                szBuffSize.Width = m_boxesCntX * m_animBoxSize;
+                m_gridSize.Width = m_boxesCntX * m_animBoxSize;
                 // One extra box height is added for the header row that sits above the frame grid.
                 // The 3 rows above give 3*80+80 = 320.
-                szBuffSize.Height = m_boxesCntY * m_animBoxSize + m_animBoxSize; // total height size of anim boxes
+                m_gridSize.Height = m_boxesCntY * m_animBoxSize + m_animBoxSize; // total height size of anim boxes
             }
             else
             {
@@ -118,13 +118,13 @@ namespace BSXAnimBrowser
                 if (sprites.anims.Count % m_boxesCntX > 0) //is there any leftover?
                     m_boxesCntY++; //add another line for the leftover boxes
 
-                szBuffSize.Width = m_boxesCntX * m_animBoxSize;
-                szBuffSize.Height = m_boxesCntY * m_animBoxSize + m_animBoxSize; // total height size of anim boxes
+                m_gridSize.Width = m_boxesCntX * m_animBoxSize;
+                m_gridSize.Height = m_boxesCntY * m_animBoxSize + m_animBoxSize; // total height size of anim boxes
             }
 
             // A zero width leaves only vertical scrolling. The height covers every row plus the
             // extra box row.
-            AutoScrollMinSize = new Size(0, szBuffSize.Height);
+            AutoScrollMinSize = new Size(0, m_gridSize.Height);
         }
         public bool LoadBSX(string path)
         {
