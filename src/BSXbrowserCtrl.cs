@@ -298,8 +298,8 @@ namespace BSXAnimBrowser
                 m_lastScrollPosY = -AutoScrollPosition.Y;
 
             //1.) DRAW BACKGROUND
-            Brush b2 = new SolidBrush(Color.FromArgb(80, 80, 80));
-            Brush b1 = new SolidBrush(Color.FromArgb(100, 100, 100));
+            Brush darkBrush = new SolidBrush(Color.FromArgb(80, 80, 80));
+            Brush lightBrush = new SolidBrush(Color.FromArgb(100, 100, 100));
 
             //2.) DRAW ANIM BOXES
             if (m_selectedAnimIdx < 0 || m_canSelectFrames==false) //we just work with anims - not with selection of frames
@@ -310,11 +310,11 @@ namespace BSXAnimBrowser
                     int px = (AutoScrollPosition.X) + (ii % m_boxesCntX) * m_animBoxSize;
                     int py = (AutoScrollPosition.Y) + (ii / m_boxesCntX) * m_animBoxSize;
                                         
-                    Brush curb = b1;
+                    Brush curb = lightBrush;
                     // Shifting the column parity by the row parity gives a checkerboard. For
-                    // example, ii=4 with 3 per row is col 1, row 1, so (1+1)%2=0 and it gets b2.
+                    // example, ii=4 with 3 per row is col 1, row 1, so (1+1)%2=0 and it gets darkBrush.
                     if ((((ii % m_boxesCntX) + ((ii / m_boxesCntX) % 2)) % 2) == 0)
-                        curb = b2;
+                        curb = darkBrush;
 
                     Rectangle rc = new Rectangle(px, py, m_animBoxSize, m_animBoxSize);
                     
@@ -377,7 +377,7 @@ namespace BSXAnimBrowser
                     
                     // Drawn one pixel short so the header box stays visibly apart from the first
                     // frame row.
-                    e.Graphics.FillRectangle(b2, xx,yy,Width,m_animBoxSize-1); //a square thingy
+                    e.Graphics.FillRectangle(darkBrush, xx,yy,Width,m_animBoxSize-1); //a square thingy
 
                     sprites.anims[m_selectedAnimIdx].aframes[0].frame.PaintCentered(e.Graphics, xx + m_animBoxSize / 2,yy + m_animBoxSize / 2);
                     using (Font fnt = new Font("arial", 6))
@@ -394,9 +394,9 @@ namespace BSXAnimBrowser
                     // Shifted down one box to leave room for the header row.
                     int py = (AutoScrollPosition.Y) + (ii / m_boxesCntX) * m_animBoxSize + m_animBoxSize;
 
-                    Brush curb = b1;
+                    Brush curb = lightBrush;
                     if ((((ii % m_boxesCntX) + ((ii / m_boxesCntX) % 2)) % 2) == 0)
-                        curb = b2;
+                        curb = darkBrush;
 
                     Rectangle rcd = new Rectangle(px, py, m_animBoxSize, m_animBoxSize);
 
@@ -425,8 +425,8 @@ namespace BSXAnimBrowser
                         e.Graphics.DrawString(ii.ToString(), fnt, Brushes.Black, rcd.X, rcd.Bottom - 10);
                 }
             }
-            b1.Dispose();
-            b2.Dispose();
+            lightBrush.Dispose();
+            darkBrush.Dispose();
             //---DONE DRAW---
         }
 
