@@ -300,6 +300,7 @@ namespace BSXAnimBrowser
             //1.) DRAW BACKGROUND
             Brush darkBrush = new SolidBrush(Color.FromArgb(80, 80, 80));
             Brush lightBrush = new SolidBrush(Color.FromArgb(100, 100, 100));
+            Font labelFont = new Font("arial", 6);
 
             //2.) DRAW ANIM BOXES
             if (m_selectedAnimIdx < 0 || m_canSelectFrames==false) //we just work with anims - not with selection of frames
@@ -351,8 +352,7 @@ namespace BSXAnimBrowser
                         f.PaintCentered(e.Graphics,0,0);
                         e.Graphics.ResetTransform();
 
-                        using (Font fnt = new Font("arial", 6))
-                            e.Graphics.DrawString(ii.ToString()+"."+sprites.anims[ii].name, fnt, Brushes.Black, rc.X, rc.Bottom - 10);
+                        e.Graphics.DrawString(ii.ToString()+"."+sprites.anims[ii].name, labelFont, Brushes.Black, rc.X, rc.Bottom - 10);
                     }
 
                     // Reached only when frames cannot be selected, since otherwise an anim
@@ -380,11 +380,8 @@ namespace BSXAnimBrowser
                     e.Graphics.FillRectangle(darkBrush, xx,yy,Width,m_animBoxSize-1); //a square thingy
 
                     sprites.anims[m_selectedAnimIdx].aframes[0].frame.PaintCentered(e.Graphics, xx + m_animBoxSize / 2,yy + m_animBoxSize / 2);
-                    using (Font fnt = new Font("arial", 6))
-                    {
-                        e.Graphics.DrawString(m_selectedAnimIdx.ToString() + "." + sprites.anims[m_selectedAnimIdx].name, fnt, Brushes.Black, m_animBoxSize, yy+1);
-                        e.Graphics.DrawString("Click or RMB-back", fnt, Brushes.DarkRed, xx+m_animBoxSize, yy + 12);
-                    }
+                    e.Graphics.DrawString(m_selectedAnimIdx.ToString() + "." + sprites.anims[m_selectedAnimIdx].name, labelFont, Brushes.Black, m_animBoxSize, yy+1);
+                    e.Graphics.DrawString("Click or RMB-back", labelFont, Brushes.DarkRed, xx+m_animBoxSize, yy + 12);
                 }
 
                 //3.b.) draw frames
@@ -421,12 +418,12 @@ namespace BSXAnimBrowser
                     f.PaintCentered(e.Graphics, 0, 0);
                     e.Graphics.ResetTransform();
 
-                    using (Font fnt = new Font("arial", 6))
-                        e.Graphics.DrawString(ii.ToString(), fnt, Brushes.Black, rcd.X, rcd.Bottom - 10);
+                    e.Graphics.DrawString(ii.ToString(), labelFont, Brushes.Black, rcd.X, rcd.Bottom - 10);
                 }
             }
             lightBrush.Dispose();
             darkBrush.Dispose();
+            labelFont.Dispose();
             //---DONE DRAW---
         }
 
